@@ -7,7 +7,6 @@ using System.ServiceProcess;
 using System.Text;
 using Client.Setting;
 using Common;
-using Common.Crypto;
 
 namespace Configuration
 {
@@ -201,7 +200,7 @@ namespace Configuration
                 throw new ArgumentNullException("list");
             }
 
-            Version = list[8] as String;
+            Version = list[0] as String;
 
         }
 

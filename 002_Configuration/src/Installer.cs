@@ -1,7 +1,6 @@
 using System;
 using Client.Setting;
 using Common;
-using Common.Crypto;
 namespace Configuration
 {
     public class Installer : AbstConfiguration

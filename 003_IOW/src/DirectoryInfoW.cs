@@ -847,9 +847,9 @@ namespace IOW
 
         public static bool Exists(string path)
         {
-            // Unlike the other static members, there is no null or empty check here. The second
-            // argument is passed to the library as is.
-            return Alphaleonis.Win32.Filesystem.Directory.Exists(path, true);
+            // Unlike the other static members, there is no null or empty check here. The path is
+            // passed to the library as a full path.
+            return Alphaleonis.Win32.Filesystem.Directory.Exists(path, Alphaleonis.Win32.Filesystem.PathFormat.FullPath);
         }
 
         public static void Delete(string path)

@@ -19,7 +19,7 @@ namespace IOW
         {
             // Goes straight to AlphaFS with no argument checks. A null or empty path is handled by
             // AlphaFS.
-            return Alphaleonis.Win32.Filesystem.File.Exists(path, true);
+            return Alphaleonis.Win32.Filesystem.File.Exists(path, Alphaleonis.Win32.Filesystem.PathFormat.FullPath);
         }
 
         /// <summary>

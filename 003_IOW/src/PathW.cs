@@ -36,6 +36,18 @@ namespace IOW
         }
 
         /// <summary>
+        /// 2 つのパスを結合します
+        /// </summary>
+        /// <param name="path1">1 つ目のパス</param>
+        /// <param name="path2">2 つ目のパス</param>
+        /// <returns>結合したパス。path2 が絶対パスなら path2</returns>
+        /// <exception cref="System.ArgumentNullException">パスが <c>null</c> です</exception>
+        public static string Combine(string path1, string path2)
+        {
+            return Alphaleonis.Win32.Filesystem.Path.Combine(path1, path2);
+        }
+
+        /// <summary>
         /// 指定した完全パスのルートを取得します
         /// </summary>
         /// <param name="path">パスの情報</param>

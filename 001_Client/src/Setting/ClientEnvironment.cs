@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Common.IO;
+using IOW;
 
 namespace Client.Setting {
     /// <summary>

@@ -3,7 +3,7 @@ using Client.ServiceReference;
 using Client.ServiceReference.TMS;
 using Client.UI.Job;
 using Common;
-using Common.IO;
+using IOW;
 using Common.UI.Utility;
 using System;
 using System.Collections.ObjectModel;
@@ -166,12 +166,12 @@ namespace Client.UI.Browse
                             model.ArchList.Add(cont);
                         }
                     });
+                    start += count;
                     //1回目のみ100
-                    if (start == 0)
+                    if (start == 100)
                     {
                         count = 300;
                     }
-                    start += count;
                     model.Count = model.ArchList.Count;
                 } while (contents.Count() > 0);
             });

@@ -5,7 +5,6 @@ using Client.Setting;
 using Client.UI.Control;
 using Client.UI.Help;
 using Client.UI.Logon;
-using Client.UI.Setting;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shell;
 using Common;
-using Common.IO;
+using IOW;
 using Common.UI.Utility;
 
 namespace Client.UI.Browse

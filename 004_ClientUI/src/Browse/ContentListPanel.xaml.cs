@@ -1,8 +1,7 @@
 using Client.ServiceReference;
 using Client.ServiceReference.TMS;
-using Client.UI.Restore;
 using Common;
-using Common.IO;
+using IOW;
 using Common.UI.Utility;
 using System;
 using System.Collections.ObjectModel;

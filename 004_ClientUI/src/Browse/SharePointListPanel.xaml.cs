@@ -2,7 +2,6 @@ using Client.ServiceReference;
 using Client.ServiceReference.TMS;
 using Common;
 using Common.UI.Utility;
-using Common.UI.Visual;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -2,7 +2,7 @@ using Client.download;
 using Client.Setting;
 using Client.UI.Job;
 using Common;
-using Common.IO;
+using IOW;
 using Common.UI.Utility;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Reflection;
-using Common.IO;
+using IOW;
 using Common;
 
 namespace Client.UI.Help

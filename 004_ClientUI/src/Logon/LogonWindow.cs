@@ -1,4 +1,3 @@
-using Client.Properties;
 using Client.ServiceReference;
 using Client.ServiceReference.TMSSys;
 using Client.Setting;
@@ -45,6 +44,7 @@ namespace Client.UI.Logon
 		public LogonWindow(bool isAutoLogon)
 		{
 			InitializeComponent();
+			base.Loaded += GetLoaded;
 			base.Title = AssemblyInfoUtility.GetVvaultExplorerVersionInfo();
 			setVersion();
 			if (isAutoLogon)
@@ -170,8 +170,11 @@ namespace Client.UI.Logon
 				ClientException ex2 = ClientException.Convert(ex[0]);
 				logger.Error("ログイン失敗", ex2);
 				ex2.ShowMessage();
-				UserPassword.Focus();
-				UserPassword.SelectAll();
+				Dispatcher.Invoke(delegate
+				{
+					UserPassword.Focus();
+					UserPassword.SelectAll();
+				});
 			};
 			new ProgressWindow().ExecProcess(cancellableTask, this);
 		}

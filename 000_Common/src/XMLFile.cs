@@ -1,0 +1,9 @@
+namespace Common
+{
+    /// <summary>
+    /// XML ファイルとして保存される設定データであることを示す
+    /// </summary>
+    public interface XMLFile
+    {
+    }
+}
