@@ -38,22 +38,35 @@ namespace Tests
         }
 
         /// <summary>
-        /// 存在しなかった共通設定フォルダの階層を、テスト後に削除する
+        /// 共通設定フォルダを空の状態で処理を行い、テスト前の状態に戻す（既存のフォルダは退避して戻す）
         /// </summary>
         private static void withCommonFolder(Action action)
         {
-            string company = Path.GetDirectoryName(ClientEnvironment.COMMON_FOLDER_PATH.Replace('\\', Path.DirectorySeparatorChar));
-            string created = Directory.Exists(company) ? ClientEnvironment.COMMON_FOLDER_PATH : company;
-            Assert.False(Directory.Exists(ClientEnvironment.COMMON_FOLDER_PATH), "既存の共通設定フォルダがあります");
+            string folder = ClientEnvironment.COMMON_FOLDER_PATH;
+            string company = Path.GetDirectoryName(folder.Replace('\\', Path.DirectorySeparatorChar));
+            bool hadCompany = Directory.Exists(company);
+            string backup = folder + ".testbak";
+            if (Directory.Exists(folder))
+            {
+                Directory.Move(folder, backup);
+            }
             try
             {
                 action();
             }
             finally
             {
-                if (Directory.Exists(created))
+                if (Directory.Exists(folder))
                 {
-                    Directory.Delete(created, true);
+                    Directory.Delete(folder, true);
+                }
+                if (Directory.Exists(backup))
+                {
+                    Directory.Move(backup, folder);
+                }
+                else if (!hadCompany && Directory.Exists(company))
+                {
+                    Directory.Delete(company, true);
                 }
             }
         }

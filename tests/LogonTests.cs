@@ -24,7 +24,7 @@ namespace Tests
         public void LogonOpensSessionAndWrongPasswordIsRefused()
         {
             string sessionId = fixture.Logon();
-            Assert.Equal(sessionId, SessionManager.getInstance().getSession(sessionId).SessionID);
+            Assert.NotNull(SessionManager.getInstance().getSession(sessionId));
 
             IList<Exception> errors;
             ServerFixture.Logon(ServerFixture.Port, "wrong", out errors);

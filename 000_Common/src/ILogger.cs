@@ -8,14 +8,11 @@ namespace Common
     public interface ILogger
     {
         void Debug(object message);
-        void Debug(object message, Exception e);
         void DebugFormat(string format, params object[] args);
         void Info(object message);
         void Info(object message, Exception e);
         void InfoFormat(string format, params object[] args);
-        void Warn(object message);
         void Warn(object message, Exception e);
-        void WarnFormat(string format, params object[] args);
         void Error(object message);
         void Error(object message, Exception e);
         void ErrorFormat(string format, params object[] args);

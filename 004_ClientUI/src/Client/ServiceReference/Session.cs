@@ -15,11 +15,6 @@ namespace Client.ServiceReference
         /// </summary>
         private readonly IServiceSetting setting;
 
-        /// <summary>
-        /// セッションID（ログイン後に決まる）
-        /// </summary>
-        public string SessionID { get; internal set; }
-
         public Session(IServiceSetting setting)
         {
             this.setting = setting;

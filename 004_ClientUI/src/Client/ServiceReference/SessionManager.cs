@@ -42,7 +42,6 @@ namespace Client.ServiceReference
             return session.CreateClientTask<ExplorerLoginServiceClient>((task, client) =>
             {
                 string sessionId = client.Login(user, password, new int[] { ver.Major, ver.Minor, ver.Build });
-                session.SessionID = sessionId;
                 lock (sessions)
                 {
                     sessions[sessionId] = session;
