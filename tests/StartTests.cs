@@ -1,6 +1,7 @@
 using Client.Setting;
 using Client.UI;
 using Common;
+using IOW;
 using System.IO;
 using Xunit;
 
@@ -12,7 +13,8 @@ namespace Tests
         public void FirstStartMakesUserSettingFromCommonSetting()
         {
             string[] files = { ClientEnvironment.USER_SETTING_FILE_PATH, ClientEnvironment.COMMON_SETTING_FILE_PATH };
-            bool hasCommonFolder = Directory.Exists(ClientEnvironment.COMMON_FOLDER_PATH);
+            string company = PathW.GetDirectoryName(ClientEnvironment.COMMON_FOLDER_PATH);
+            string created = !Directory.Exists(company) ? company : Directory.Exists(ClientEnvironment.COMMON_FOLDER_PATH) ? null : ClientEnvironment.COMMON_FOLDER_PATH;
             foreach (string file in files)
             {
                 if (File.Exists(file))
@@ -48,9 +50,9 @@ namespace Tests
                         File.Move(file + ".bak", file);
                     }
                 }
-                if (!hasCommonFolder)
+                if (created != null)
                 {
-                    Directory.Delete(ClientEnvironment.COMMON_FOLDER_PATH, true);
+                    Directory.Delete(created, true);
                 }
                 App.LoadSettings();
             }
