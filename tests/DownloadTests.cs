@@ -125,6 +125,24 @@ namespace Tests
         }
 
         [Fact]
+        public void EachDownloadGetsAFolderOfItsOwn()
+        {
+            string sessionId = fixture.Logon();
+            SharePoint share = fixture.SharePoint(sessionId, "share1");
+            var client = SessionManager.getInstance().getSession(sessionId).CreateClient<ExplorerTimeMachineServiceClient>();
+            ArchiveContent[] versions = client.GetArchiveFileVersions(sessionId, share.Id, null, share.getVVAULTdrivePath("docs/a.txt"), 0, 100);
+            SettingManager.getInstance().getSetting<UserSetting>().download.IsAddDir = true;
+            // Two versions of one file queued one after the other: both usually start within one second.
+            AliveJob[] jobs = versions.Select(version => Queue(sessionId, new AliveJob(share, version, "docs", DateTime.Now))).ToArray();
+            foreach (AliveJob job in jobs)
+            {
+                DownloadJobBatch.getInstance().ExecJob(sessionId, job);
+            }
+
+            Assert.Equal(new[] { "a1", "a2" }, jobs.Select(job => File.ReadAllText(Path.Combine(job.DownloadPath.Replace('\\', '/'), "a.txt"))).OrderBy(text => text));
+        }
+
+        [Fact]
         public void SuspendedJobWaitsForResumeAndForceExitIsRecorded()
         {
             string sessionId = fixture.Logon();

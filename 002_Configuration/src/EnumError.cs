@@ -4,7 +4,7 @@ namespace Configuration
     /// テスト用に強制的に発生させるエラーの種別
     /// </summary>
     /// <remarks>
-    /// コマンドラインでは機能の接頭辞を付けて指定する。例. D_StopServiceTimeOut
+    /// コマンドラインでは接頭辞と機能名を付けて指定する。例. D_CLIENT_StopServiceTimeOut
     /// </remarks>
     public enum EnumError
     {

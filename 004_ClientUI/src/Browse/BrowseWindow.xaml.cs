@@ -143,7 +143,7 @@ namespace Client.UI.Browse
         private void CallSettingDialog(object sender, RoutedEventArgs e)
         {
             var dialog = new DownloadSettingDialog();
-            dialog.DataContext = SettingManager.getInstance().getSetting<Client.Setting.UserSetting>().download;
+            dialog.DataContext = SettingManager.getInstance().getSetting<Client.Setting.UserSetting>().download.copyObj();
             Common.UI.Utility.WindowUtility.ShowSubWindow(this, dialog);
         }
 

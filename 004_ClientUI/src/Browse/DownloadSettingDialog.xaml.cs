@@ -51,8 +51,7 @@ namespace Client.UI.Browse
 				var setting = SettingManager.getInstance();
 				//設定保存
 				UserSetting us = setting.getSetting<UserSetting>();
-				// The model bound to this dialog becomes the stored setting, so later edits to it
-				// would change the saved setting object too.
+				// The dialog edits a copy of the stored setting; OK makes that copy the stored one.
 				us.download = model;
 				// The dialog stays open until a valid folder is saved; Cancel closes without
 				// touching the stored setting.

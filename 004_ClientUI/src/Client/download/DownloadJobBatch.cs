@@ -189,7 +189,14 @@ namespace Client.download
         internal void ExecJob(string sessionId, AliveJob job)
         {
             DownloadSettingDialogModel setting = SettingManager.getInstance().getSetting<UserSetting>().download;
-            job.DownloadPath = setting.IsAddDir ? PathW.Combine(setting.Path, DateTime.Now.ToString("yyyyMMddHHmmss")) : setting.Path;
+            DateTime time = DateTime.Now;
+            job.DownloadPath = setting.IsAddDir ? PathW.Combine(setting.Path, time.ToString("yyyyMMddHHmmss")) : setting.Path;
+            // 先のダウンロードのフォルダと重なるときは、重ならない日時まで 1 秒ずつ進める
+            while (setting.IsAddDir && Directory.Exists(job.DownloadPath))
+            {
+                time = time.AddSeconds(1);
+                job.DownloadPath = PathW.Combine(setting.Path, time.ToString("yyyyMMddHHmmss"));
+            }
             ExplorerTimeMachineServiceClient client = null;
             current = job;
             try
