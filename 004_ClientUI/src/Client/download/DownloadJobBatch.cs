@@ -189,13 +189,16 @@ namespace Client.download
         internal void ExecJob(string sessionId, AliveJob job)
         {
             DownloadSettingDialogModel setting = SettingManager.getInstance().getSetting<UserSetting>().download;
-            DateTime time = DateTime.Now;
-            job.DownloadPath = setting.IsAddDir ? PathW.Combine(setting.Path, time.ToString("yyyyMMddHHmmss")) : setting.Path;
-            // 先のダウンロードのフォルダと重なるときは、重ならない日時まで 1 秒ずつ進める
-            while (setting.IsAddDir && Directory.Exists(job.DownloadPath))
+            job.DownloadPath = setting.Path;
+            if (setting.IsAddDir)
             {
-                time = time.AddSeconds(1);
-                job.DownloadPath = PathW.Combine(setting.Path, time.ToString("yyyyMMddHHmmss"));
+                // 先のダウンロードのフォルダと重ならない日時まで 1 秒ずつ進めて名付ける
+                DateTime time = DateTime.Now;
+                do
+                {
+                    job.DownloadPath = PathW.Combine(setting.Path, time.ToString("yyyyMMddHHmmss"));
+                    time = time.AddSeconds(1);
+                } while (Directory.Exists(job.DownloadPath));
             }
             ExplorerTimeMachineServiceClient client = null;
             current = job;
