@@ -38,6 +38,8 @@ namespace Tests
             Assert.Equal("sourceFileName", Assert.Throws<ArgumentNullException>(() => FileW.Move(null, "b")).ParamName);
             Assert.Equal("destFileName", Assert.Throws<ArgumentNullException>(() => FileW.Move("a", null)).ParamName);
             Assert.Throws<ArgumentException>(() => FileW.Replace("a", "", "c"));
+            // バックアップ名の null はバックアップなしの置換としてライブラリへ渡る（ここでは kernel32 がなく IOException）
+            Assert.ThrowsAny<IOException>(() => FileW.Replace("a", "b", null));
             Assert.Throws<ArgumentNullException>(() => new FileInfoW(null));
         }
 

@@ -894,8 +894,7 @@ namespace IOW
         public static DirectorySecurity GetAccessControl(string path)
         {
             // Both overloads list IOException after DirectoryNotFoundException, since the latter
-            // derives from it. ArgumentException is not listed, so a library ArgumentException is
-            // wrapped in IOException by the final catch.
+            // derives from it. ArgumentException (ArgumentNullException included) passes unchanged.
             try
             {
                 if (path == null)
@@ -909,7 +908,7 @@ namespace IOW
             {
                 throw;
             }
-            catch (ArgumentNullException)
+            catch (ArgumentException)
             {
                 throw;
             }
@@ -972,7 +971,7 @@ namespace IOW
             {
                 throw;
             }
-            catch (ArgumentNullException)
+            catch (ArgumentException)
             {
                 throw;
             }

@@ -549,11 +549,11 @@ namespace IOW
 
             if (destFileName.Equals(""))
             {
-                throw new ArgumentException("destFileName", "パス名を空にすることはできません。");
+                throw new ArgumentException("パス名を空にすることはできません。", "destFileName");
             }
             if (destinationBackupFileName.Equals(""))
             {
-                throw new ArgumentException("destinationBackupFileName", "パス名を空にすることはできません。");
+                throw new ArgumentException("パス名を空にすることはできません。", "destinationBackupFileName");
             }
 
             try
@@ -599,7 +599,7 @@ namespace IOW
 
             if (destFileName.Equals(""))
             {
-                throw new ArgumentException("destFileName ", "パス名を空にすることはできません。");
+                throw new ArgumentException("パス名を空にすることはできません。", "destFileName");
             }
 
             try

@@ -167,7 +167,7 @@ namespace IOW
             // A whitespace-only path is rejected here too, for example "   ".
             if (path.Equals("") || path.Trim().Equals(""))
             {
-                throw new ArgumentException("path", "パス名を空にすることはできません。");
+                throw new ArgumentException("パス名を空にすることはできません。", "path");
             }
 
             // Only the exact value Inheritable is rejected. Combinations such as Read |
@@ -265,8 +265,16 @@ namespace IOW
 
             //CreateFileする
             //NOTE:DesiredAccessはReadData, WriteDataではサポートしていないので、変換する
+            DesiredAccess desiredAccess = Win32APIFile.ToDesiredAccess(this._access);
+            // AppendData without WriteData asks for FILE_APPEND_DATA instead of GENERIC_WRITE, so the
+            // handle can only add to the end of the file, and the stream starts there.
+            if ((_rights & FileSystemRights.AppendData) != 0 && (_rights & FileSystemRights.WriteData) == 0)
+            {
+                desiredAccess = (desiredAccess & ~DesiredAccess.GENERIC_WRITE) | DesiredAccess.FILE_APPEND_DATA;
+                append = true;
+            }
             Microsoft.Win32.SafeHandles.SafeFileHandle sfh = open(Win32API.GetLongPath(this._path),
-                Win32APIFile.ToDesiredAccess(this._access),
+                desiredAccess,
                 (IOW.Win32.ShareMode)Enum.ToObject(typeof(IOW.Win32.ShareMode), (uint)_share),
                 (CreationDisposition)Enum.ToObject(typeof(CreationDisposition), (uint)_mode), flag);
 

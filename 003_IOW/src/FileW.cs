@@ -42,7 +42,7 @@ namespace IOW
             }
             if (path.Equals(""))
             {
-                throw new ArgumentException("path", "パスを空にすることはできません。");
+                throw new ArgumentException("パスを空にすることはできません。", "path");
             }
 
             try
@@ -85,14 +85,14 @@ namespace IOW
             }
             if (path.Equals(""))
             {
-                throw new ArgumentException("path", "パスを空にすることはできません。");
+                throw new ArgumentException("パスを空にすることはできません。", "path");
             }
 
             try
             {
                 // FileShare.None makes any other open of the same file fail while this stream is
                 // held. The caller owns the returned stream and has to dispose it.
-                return new FileStreamW(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+                return new FileStreamW(path, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
             }
             catch (ArgumentNullException)
             {
@@ -142,11 +142,11 @@ namespace IOW
 
             if (path.Equals(""))
             {
-                throw new ArgumentException("path", "パスを空にすることはできません。");
+                throw new ArgumentException("パスを空にすることはできません。", "path");
             }
             if (destinationFileName.Equals(""))
             {
-                throw new ArgumentException("destinationFileName", "パスを空にすることはできません。");
+                throw new ArgumentException("パスを空にすることはできません。", "destinationFileName");
             }
 
             try
@@ -275,18 +275,14 @@ namespace IOW
             {
                 throw new ArgumentNullException("destinationFileName", "ファイル名を Null にすることはできません。");
             }
-            if (destinationBackupFileName == null)
-            {
-                throw new ArgumentNullException("destinationBackupFileName", "ファイル名を Null にすることはできません。");
-            }
 
             if (destinationFileName.Equals(""))
             {
-                throw new ArgumentException("destinationFileName", "パス名を空にすることはできません。");
+                throw new ArgumentException("パス名を空にすることはできません。", "destinationFileName");
             }
-            if (destinationBackupFileName.Equals(""))
+            if (destinationBackupFileName != null && destinationBackupFileName.Equals(""))
             {
-                throw new ArgumentException("destinationBackupFileName", "パス名を空にすることはできません。");
+                throw new ArgumentException("パス名を空にすることはできません。", "destinationBackupFileName");
             }
             try
             {

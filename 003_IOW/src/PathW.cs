@@ -20,7 +20,7 @@ namespace IOW
             // AlphaFS is reached.
             if (path.Equals(""))
             {
-                throw new ArgumentException("path", "パスを空にすることはできません。");
+                throw new ArgumentException("パスを空にすることはできません。", "path");
             }
 
             try

@@ -127,7 +127,7 @@ namespace IOW.Win32
             // CreateFileでファイルストリーム取得
             SafeFileHandle handle0 = Open(path, DesiredAccess.GENERIC_READ | DesiredAccess.GENERIC_WRITE,
                 ShareMode.FILE_SHARE_NONE,
-                CreationDisposition.OPEN_ALWAYS,
+                CreationDisposition.CREATE_ALWAYS,
                 0);
 
             return new System.IO.FileStream(handle0, System.IO.FileAccess.ReadWrite);
