@@ -40,8 +40,8 @@ namespace Client.UI
 
             if (this.Owner != null)
             {
-                // Closing the owner too ends the whole window chain, not just this window.
-                this.Owner.Close();
+                // Only this window closes; the owner is brought back to the front.
+                this.Owner.Activate();
             }
 
             Close();

@@ -26,6 +26,7 @@ namespace Client.UI.Browse
 
         private static Common.ILogger logger = Common.LogManager.GetLogger();
         private bool IsUpdateContentList = false;   // 現在、表示エリア更新実施中フラグ.
+        private bool IsExited = false;   // Exit でジョブとセッションを終了済みフラグ.
 
         /// <summary>
         /// コンストラクタ
@@ -78,12 +79,15 @@ namespace Client.UI.Browse
         {
             AliveJobList ajoblist = SettingManager.getInstance().getSetting<AliveJobList>();
             FooterJobsUpdate(ajoblist.Jobs);
-            ajoblist.JobListChanged += (list) =>
+            Action<List<AliveJob>> onJobListChanged = (list) =>
             {
                 // JobListChanged can fire from a worker thread, so the footer update is marshalled
                 // onto this window's Dispatcher.
                 this.Dispatcher.Invoke(() => FooterJobsUpdate(list));
             };
+            ajoblist.JobListChanged += onJobListChanged;
+            // The job list outlives this window, so the handler is removed when the window closes.
+            this.Closed += (sender, e) => ajoblist.JobListChanged -= onJobListChanged;
         }
 
         /// <summary>
@@ -121,6 +125,7 @@ namespace Client.UI.Browse
             // セッションを終了する
             Client.ServiceReference.SessionManager.getInstance().Close(this.SessionID);
 
+            this.IsExited = true;
             return base.Exit();
         }
 
@@ -546,6 +551,22 @@ namespace Client.UI.Browse
             WindowChrome winchrome = WindowChrome.GetWindowChrome(this);
             // The system menu opens just below the caption bar, at the window's left edge.
             SystemCommands.ShowSystemMenu(this, new Point(Left, Top + winchrome.CaptionHeight));
+        }
+
+        /// <summary>
+        /// ウィンドウクローズ前のイベント
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void GetClosing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            // A close that did not come through Exit (Alt+F4, the taskbar) is held back and handed
+            // to Exit, whose question about running jobs can still keep the window open.
+            if (!this.IsExited)
+            {
+                e.Cancel = true;
+                this.Dispatcher.BeginInvoke(new Action(() => Exit()));
+            }
         }
 
         /// <summary>

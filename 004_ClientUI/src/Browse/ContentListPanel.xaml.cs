@@ -92,9 +92,11 @@ namespace Client.UI.Browse
 					t.Canceller.Token.ThrowIfCancellationRequested();
 					ret = client.GetArchiveContents(SessionID, sharePoint.Id, sharePoint.getVVAULTdrivePath(dirPath), date, model.Sort, model.Order, offset, limit);
 					// ContentList is bound to the UI, so items are added on the dispatcher thread;
-					// the footer count covers only items that passed the hidden filters.
+					// the footer count covers only items that passed the hidden filters. A page that
+					// arrives after a newer load cancelled this one is dropped.
 					this.Dispatcher.Invoke(() =>
 					{
+						if (t.Canceller.IsCancellationRequested) { return; }
 						foreach (var content in ret)
 						{
 							if (hideHidden && content.IsHidden)
@@ -138,9 +140,9 @@ namespace Client.UI.Browse
 			{
 				this.Dispatcher.Invoke(() =>
 				{
-					// The list is cleared on cancel; the new load also clears it before starting,
-					// so this clear can arrive after new items on the dispatcher.
-					model.ContentList.Clear();
+					// The list is cleared only if no newer load has taken over; a newer load
+					// clears it itself, and this clear could arrive after its new items.
+					if (task == SetListTask) { model.ContentList.Clear(); }
 				});
 				logger.Debug("コンテンツの一覧取得をキャンセルしました");
 			};

@@ -33,6 +33,10 @@ namespace Client.UI.Browse
         /// cancelled job is detected.
         /// </summary>
         private int currentAJLcnt;
+        /// <summary>
+        /// The newest history reload; an older reload still running no longer touches the list.
+        /// </summary>
+        private CancellableTask<string> compListTask;
 
         public StatusWindow(string sessionId)
             : base(sessionId)
@@ -216,8 +220,8 @@ namespace Client.UI.Browse
         /// </summary>
         public void StartShowList()
         {
-            // Fills both lists once and subscribes for later alive-job changes for as long as the
-            // job list lives.
+            // Fills both lists once and subscribes for later alive-job changes until this window
+            // closes.
             var swm = this.DataContext as StatusWindowModel;
             var ajl = SettingManager.getInstance().getSetting<AliveJobList>();
             // The collection is copied so later changes to the job list do not alter what is shown
@@ -227,7 +231,7 @@ namespace Client.UI.Browse
 
             // The event can be raised off the UI thread, so all model updates are marshalled
             // through the Dispatcher.
-            ajl.JobListChanged += (list) =>
+            Action<List<AliveJob>> onJobListChanged = (list) =>
             {
                 this.Dispatcher.Invoke(() =>
                 {
@@ -241,6 +245,8 @@ namespace Client.UI.Browse
                     currentAJLcnt = swm.AliveJobs.Count;
                 });
             };
+            ajl.JobListChanged += onJobListChanged;
+            this.Closed += (sender, e) => ajl.JobListChanged -= onJobListChanged;
             // The initial load waits 0 ms because no job has just finished.
             LoadCompList(0);
         }
@@ -258,7 +264,7 @@ namespace Client.UI.Browse
 
                 // The list is cleared on the UI thread before any file is read, so it is briefly
                 // empty during a reload.
-                this.Dispatcher.Invoke(() => { swm.CompleteJobs.Clear(); });
+                this.Dispatcher.Invoke(() => { if (task == compListTask) { swm.CompleteJobs.Clear(); } });
                 foreach (System.IO.FileInfo file in ClientEnvironment.USER_JOB_COMPLETE_LIST_FILES)
                 {
                     // Rows are pushed onto a stack so each file's entries are added newest first,
@@ -280,6 +286,7 @@ namespace Client.UI.Browse
                     // row.
                     this.Dispatcher.Invoke(() =>
                     {
+                        if (task != compListTask) { return; }
                         foreach (CompleteJob cj in ml)
                         {
                             swm.CompleteJobs.Add(cj);
@@ -294,6 +301,7 @@ namespace Client.UI.Browse
                 logger.Error(ex.Message, errorList[0]);
                 ex.ShowMessage();
             };
+            compListTask = tk;
             tk.Start(true);
         }
         #endregion

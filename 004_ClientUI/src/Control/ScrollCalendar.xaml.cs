@@ -213,13 +213,17 @@ namespace Client.UI.Control
             if (this.PopupCalender.SelectedDate.HasValue)
             {
                 // The selected day is combined with Time_h and Time_m; for example, "09" and "30"
-                // give 09:30 on that day. An hour outside 00–23 or a minute outside 00–59 makes
-                // ParseExact throw.
-                DateTime date = DateTime.ParseExact(string.Format("{0}{1}{2}",
-                    this.PopupCalender.SelectedDate.Value.ToString("yyyy/MM/dd"),
+                // give 09:30 on that day. An hour or minute that is not two digits in range
+                // (00–23, 00–59) is not accepted: the click does nothing and the popup stays open.
+                DateTime date;
+                if (!DateTime.TryParseExact(string.Format("{0}{1}{2}",
+                    this.PopupCalender.SelectedDate.Value.ToString("yyyy/MM/dd", DateTimeFormatInfo.InvariantInfo),
                     model.Time_h, model.Time_m),
                     "yyyy/MM/ddHHmm",
-                    DateTimeFormatInfo.InvariantInfo);
+                    DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None, out date))
+                {
+                    return;
+                }
 
                 UpdateDate(date);
 

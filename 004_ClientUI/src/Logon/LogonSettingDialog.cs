@@ -84,6 +84,7 @@ namespace Client.UI.Logon
 				{
 					if (logonSettingDialogModel.IsUseProxyUser && !string.IsNullOrEmpty(logonSettingDialogModel.ProxyUser))
 					{
+						logonSettingDialogModel.CryptedProxyPass = "";
 						logonSettingDialogModel.ProxyPass = text;
 					}
 					else
@@ -112,8 +113,9 @@ namespace Client.UI.Logon
 					WindowUtility.ShowCautionMessageBox("注意", empty);
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				ClientException.Convert(ex).ShowMessage();
 			}
 		}
 
@@ -199,8 +201,9 @@ namespace Client.UI.Logon
 					settingManager.saveSettingFile(ClientEnvironment.USER_SETTING_FILE_PATH, setting);
 					this.Close();
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					ClientException.Convert(ex).ShowMessage();
 				}
 			}
 		}
