@@ -71,7 +71,7 @@ namespace Configuration
         /// <summary>
         /// 起動対象機能
         /// </summary>
-        private string crrentFeatureType = "";
+        private string currentFeatureType = "";
 
         /// <summary>
         /// 起動対象機能
@@ -80,14 +80,14 @@ namespace Configuration
         {
             get
             {
-                return this.crrentFeatureType;
+                return this.currentFeatureType;
             }
             set
             {
-                this.crrentFeatureType = value;
+                this.currentFeatureType = value;
                 EnumFeature type = (EnumFeature)Enum.Parse(Type.GetType("Configuration.EnumFeature"), value);
-                ErrorGenerator errGenerater = ErrorGenerator.GetInstance();
-                errGenerater.CurrentFeatureType = type;
+                ErrorGenerator errGenerator = ErrorGenerator.GetInstance();
+                errGenerator.CurrentFeatureType = type;
             }
         }
 

@@ -839,8 +839,7 @@ namespace IOW
         {
             // The constructor validates the path, then Create() runs, and either step can throw.
             // The returned wrapper is not refreshed after creation.
-            DirectoryInfoW d = null;
-            d = new DirectoryInfoW(path);
+            DirectoryInfoW d = new DirectoryInfoW(path);
             d.Create();
             return d;
         }
@@ -856,15 +855,13 @@ namespace IOW
         {
             // Path validation happens in the DirectoryInfoW constructor, so a null path gives
             // ArgumentNullException before anything is deleted.
-            DirectoryInfoW d = null;
-            d = new DirectoryInfoW(path);
+            DirectoryInfoW d = new DirectoryInfoW(path);
             d.Delete();
         }
 
         public static void Delete(string path, bool recursive)
         {
-            DirectoryInfoW d = null;
-            d = new DirectoryInfoW(path);
+            DirectoryInfoW d = new DirectoryInfoW(path);
             d.Delete(recursive);
         }
 
@@ -1009,7 +1006,7 @@ namespace IOW
                 {
                     // ArgumentException is rethrown unchanged by its own catch below, so the
                     // message and parameter name reach the caller intact.
-                    throw new ArgumentException("パスを空にすることはできません。", "path"); ;
+                    throw new ArgumentException("パスを空にすることはできません。", "path");
                 }
 
                 return Alphaleonis.Win32.Filesystem.Directory.GetDirectories(path);
@@ -1055,7 +1052,7 @@ namespace IOW
                 }
                 else if (path.Equals(""))
                 {
-                    throw new ArgumentException("パスを空にすることはできません。", "path"); ;
+                    throw new ArgumentException("パスを空にすることはできません。", "path");
                 }
 
                 return Alphaleonis.Win32.Filesystem.Directory.GetFiles(path);

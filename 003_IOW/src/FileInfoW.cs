@@ -65,8 +65,7 @@ namespace IOW
             }
             catch (Exception e)
             {
-                string msg = "I/O エラーが発生しました。";
-                throw new IOException(msg, e);
+                throw new IOException("I/O エラーが発生しました。", e);
             }
         }
 
@@ -123,8 +122,7 @@ namespace IOW
                 }
                 catch (Exception e)
                 {
-                    string msg = "I/O エラーが発生しました。";
-                    throw new IOException(msg, e);
+                    throw new IOException("I/O エラーが発生しました。", e);
                 }
             }
             set
@@ -151,8 +149,7 @@ namespace IOW
                 }
                 catch (Exception e)
                 {
-                    string msg = "I/O エラーが発生しました。";
-                    throw new IOException(msg, e);
+                    throw new IOException("I/O エラーが発生しました。", e);
                 }
             }
         }
@@ -180,8 +177,7 @@ namespace IOW
                 }
                 catch (Exception e)
                 {
-                    string msg = "I/O エラーが発生しました。";
-                    throw new IOException(msg, e);
+                    throw new IOException("I/O エラーが発生しました。", e);
                 }
             }
             set
@@ -206,8 +202,7 @@ namespace IOW
                 }
                 catch (Exception e)
                 {
-                    string msg = "I/O エラーが発生しました。";
-                    throw new IOException(msg, e);
+                    throw new IOException("I/O エラーが発生しました。", e);
                 }
             }
         }
@@ -257,8 +252,7 @@ namespace IOW
                 }
                 catch (Exception e)
                 {
-                    string msg = "I/O エラーが発生しました。";
-                    throw new IOException(msg, e);
+                    throw new IOException("I/O エラーが発生しました。", e);
                 }
             }
             set
@@ -281,8 +275,7 @@ namespace IOW
                 }
                 catch (Exception e)
                 {
-                    string msg = "I/O エラーが発生しました。";
-                    throw new IOException(msg, e);
+                    throw new IOException("I/O エラーが発生しました。", e);
                 }
             }
         }
@@ -309,8 +302,7 @@ namespace IOW
                 }
                 catch (Exception e)
                 {
-                    string msg = "I/O エラーが発生しました。";
-                    throw new IOException(msg, e);
+                    throw new IOException("I/O エラーが発生しました。", e);
                 }
             }
             set
@@ -333,8 +325,7 @@ namespace IOW
                 }
                 catch (Exception e)
                 {
-                    string msg = "I/O エラーが発生しました。";
-                    throw new IOException(msg, e);
+                    throw new IOException("I/O エラーが発生しました。", e);
                 }
             }
         }
@@ -358,8 +349,7 @@ namespace IOW
                 }
                 catch (Exception e)
                 {
-                    string msg = "I/O エラーが発生しました。";
-                    throw new IOException(msg, e);
+                    throw new IOException("I/O エラーが発生しました。", e);
                 }
 
             }
@@ -400,8 +390,7 @@ namespace IOW
                 }
                 catch (Exception e)
                 {
-                    string msg = "I/O エラーが発生しました。";
-                    throw new IOException(msg, e);
+                    throw new IOException("I/O エラーが発生しました。", e);
                 }
             }
             set
@@ -420,8 +409,7 @@ namespace IOW
                 }
                 catch (Exception e)
                 {
-                    string msg = "I/O エラーが発生しました。";
-                    throw new IOException(msg, e);
+                    throw new IOException("I/O エラーが発生しました。", e);
                 }
             }
         }
@@ -444,8 +432,7 @@ namespace IOW
             }
             catch (Exception e)
             {
-                string msg = "I/O エラーが発生しました。";
-                throw new IOException(msg, e);
+                throw new IOException("I/O エラーが発生しました。", e);
             }
         }
 
@@ -484,8 +471,7 @@ namespace IOW
             }
             catch (Exception e)
             {
-                string msg = "I/O エラーが発生しました。";
-                throw new IOException(msg, e);
+                throw new IOException("I/O エラーが発生しました。", e);
             }
         }
 
@@ -523,8 +509,7 @@ namespace IOW
             }
             catch (Exception e)
             {
-                string msg = "I/O エラーが発生しました。";
-                throw new IOException(msg, e);
+                throw new IOException("I/O エラーが発生しました。", e);
             }
         }
 
@@ -580,8 +565,7 @@ namespace IOW
             }
             catch (Exception e)
             {
-                string msg = "I/O エラーが発生しました。";
-                throw new IOException(msg, e);
+                throw new IOException("I/O エラーが発生しました。", e);
             }
         }
 
@@ -628,8 +612,7 @@ namespace IOW
             }
             catch (Exception e)
             {
-                string msg = "I/O エラーが発生しました。";
-                throw new IOException(msg, e);
+                throw new IOException("I/O エラーが発生しました。", e);
             }
         }
 
@@ -658,8 +641,7 @@ namespace IOW
             }
             catch (Exception e)
             {
-                string msg = "I/O エラーが発生しました。";
-                throw new IOException(msg, e);
+                throw new IOException("I/O エラーが発生しました。", e);
             }
         }
 

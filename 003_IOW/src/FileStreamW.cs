@@ -257,7 +257,7 @@ namespace IOW
             // Bit 31 is cleared before the cast, and WriteThrough is then re-added as
             // FILE_FLAG_WRITE_THROUGH. The other FileOptions bits carry straight over as
             // CreateFile flags.
-            FlagsAndAttributes flag = (FlagsAndAttributes)Enum.ToObject(typeof(FlagsAndAttributes), ((uint)options & 0x7FFFFFFFu));
+            FlagsAndAttributes flag = (FlagsAndAttributes)((uint)options & 0x7FFFFFFFu);
             if ((options & FileOptions.WriteThrough) != 0)
             {
                 flag |= FlagsAndAttributes.FILE_FLAG_WRITE_THROUGH;
@@ -275,8 +275,8 @@ namespace IOW
             }
             Microsoft.Win32.SafeHandles.SafeFileHandle sfh = open(Win32API.GetLongPath(this._path),
                 desiredAccess,
-                (IOW.Win32.ShareMode)Enum.ToObject(typeof(IOW.Win32.ShareMode), (uint)_share),
-                (CreationDisposition)Enum.ToObject(typeof(CreationDisposition), (uint)_mode), flag);
+                (ShareMode)_share,
+                (CreationDisposition)_mode, flag);
 
             try
             {
@@ -442,7 +442,7 @@ namespace IOW
             }
             // With rights set, this check goes by _rights, not by the access the handle actually
             // has.
-            if (!(CanRead))
+            if (!CanRead)
             {
                 throw new NotSupportedException("ストリームでは読み取りはサポートされていません。");
             }
@@ -462,7 +462,7 @@ namespace IOW
             {
                 throw new ObjectDisposedException("閉じているファイルにはアクセスできません。");
             }
-            if (!(CanWrite))
+            if (!CanWrite)
             {
                 throw new NotSupportedException("ストリームでは書き込みはサポートされていません。");
             }

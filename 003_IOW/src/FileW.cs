@@ -67,8 +67,7 @@ namespace IOW
             }
             catch (Exception e)
             {
-                string msg = "I/O エラーが発生しました。";
-                throw new IOException(msg, e);
+                throw new IOException("I/O エラーが発生しました。", e);
             }
         }
 
@@ -112,8 +111,7 @@ namespace IOW
             }
             catch (Exception e)
             {
-                string msg = "I/O エラーが発生しました。";
-                throw new IOException(msg, e);
+                throw new IOException("I/O エラーが発生しました。", e);
             }
         }
 
@@ -171,8 +169,7 @@ namespace IOW
             }
             catch (Exception e)
             {
-                string msg = "I/O エラーが発生しました。";
-                throw new IOException(msg, e);
+                throw new IOException("I/O エラーが発生しました。", e);
             }
         }
 
@@ -212,8 +209,7 @@ namespace IOW
             }
             catch (Exception e)
             {
-                string msg = "I/O エラーが発生しました。";
-                throw new IOException(msg, e);
+                throw new IOException("I/O エラーが発生しました。", e);
             }
         }
 
@@ -252,8 +248,7 @@ namespace IOW
             }
             catch (Exception e)
             {
-                string msg = "I/O エラーが発生しました。";
-                throw new IOException(msg, e);
+                throw new IOException("I/O エラーが発生しました。", e);
             }
         }
 
@@ -304,8 +299,7 @@ namespace IOW
             }
             catch (Exception e)
             {
-                string msg = "I/O エラーが発生しました。";
-                throw new IOException(msg, e);
+                throw new IOException("I/O エラーが発生しました。", e);
             }
         }
     }

@@ -22,9 +22,7 @@ namespace IOW.Win32
         {
             // Failure is reported only as false, with no exception, so the reason has to be read
             // from the last Win32 error. An existing directory also makes CreateDirectory fail.
-            bool result = Win32API.CreateDirectory(Win32API.GetLongPath(path), null);
-
-            return result;
+            return Win32API.CreateDirectory(Win32API.GetLongPath(path), null);
         }
 
         /// <summary>

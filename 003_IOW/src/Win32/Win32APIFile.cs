@@ -125,12 +125,12 @@ namespace IOW.Win32
         public static System.IO.FileStream Create(String path)
         {
             // CreateFileでファイルストリーム取得
-            SafeFileHandle handle0 = Open(path, DesiredAccess.GENERIC_READ | DesiredAccess.GENERIC_WRITE,
+            SafeFileHandle handle = Open(path, DesiredAccess.GENERIC_READ | DesiredAccess.GENERIC_WRITE,
                 ShareMode.FILE_SHARE_NONE,
                 CreationDisposition.CREATE_ALWAYS,
                 0);
 
-            return new System.IO.FileStream(handle0, System.IO.FileAccess.ReadWrite);
+            return new System.IO.FileStream(handle, System.IO.FileAccess.ReadWrite);
         }
 
         /// <summary>
@@ -169,13 +169,13 @@ namespace IOW.Win32
 
             // The mode value is cast unchanged, which is only valid because FileMode 1 to 5 match
             // CreationDisposition 1 to 5.
-            SafeFileHandle handle0 = Open(path, desiredAccess, (ShareMode)Enum.ToObject(typeof(ShareMode), (uint)share),
-                (CreationDisposition)Enum.ToObject(typeof(CreationDisposition), (uint)mode),
+            SafeFileHandle handle = Open(path, desiredAccess, (ShareMode)share,
+                (CreationDisposition)mode,
                 0);
 
             // The FileStream takes ownership of the handle. It must be given the same access that
             // was requested from CreateFile.
-            System.IO.FileStream fs = new System.IO.FileStream(handle0, access);
+            System.IO.FileStream fs = new System.IO.FileStream(handle, access);
 
             // ファイル末尾へシーク
             if (append)
@@ -216,7 +216,7 @@ namespace IOW.Win32
         {
             // The path is converted with GetLongPath before every native call, so paths beyond the
             // normal length limit can be used.
-            SafeFileHandle handle0 = Win32API.CreateFile(Win32API.GetLongPath(path),
+            SafeFileHandle handle = Win32API.CreateFile(Win32API.GetLongPath(path),
                 fDesiredAccess,
                 fShareMode,
                 IntPtr.Zero,
@@ -224,14 +224,14 @@ namespace IOW.Win32
                 fFlagsAndAttributes,
                 IntPtr.Zero);
 
-            if (handle0.IsInvalid)
+            if (handle.IsInvalid)
             {
                 // This must run right after the failing native call, before any other call can
                 // overwrite the last error.
                 ThrowLastWin32Err();
             }
 
-            return handle0;
+            return handle;
         }
 
         /// <summary>
