@@ -58,7 +58,7 @@ namespace Client.UI.Browse
         private void RestoreBtn_Click(object sender, RoutedEventArgs e)
         {
             ArchiveContent item = (ArchiveContent)((Button)sender).DataContext;
-            if (ContentListPanel.checkDawnloadPath(item, this))
+            if (ContentListPanel.checkDownloadPath(item, this))
             {
                 // DirPath is set only by ShowVersionList, so that must be called before a download
                 // button can be used.
@@ -181,11 +181,11 @@ namespace Client.UI.Browse
             task.OnCancel += (ctask, client) =>
             {
             };
-            task.OnError += (ctask, client, exceltionList) =>
+            task.OnError += (ctask, client, exceptionList) =>
             {
                 // Only the first error is shown, and the window then closes on the UI thread
                 // because its list is incomplete.
-                ClientException ex = ClientException.Convert(exceltionList[0]);
+                ClientException ex = ClientException.Convert(exceptionList[0]);
                 logger.Error("コンテンツバージョンの一覧取得に失敗しました", ex);
                 ex.ShowMessage();
                 this.Dispatcher.Invoke(() =>

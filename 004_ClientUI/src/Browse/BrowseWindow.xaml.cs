@@ -169,10 +169,10 @@ namespace Client.UI.Browse
         {
             try
             {
-                var diaspatcher = System.Windows.Application.Current.Dispatcher;
+                var dispatcher = System.Windows.Application.Current.Dispatcher;
                 // On the UI thread the user is asked to confirm and the window size is saved. The
                 // off-thread path logs out at once without asking and without saving the size.
-                if (diaspatcher.CheckAccess())
+                if (dispatcher.CheckAccess())
                 {
                     if (CautionMessages.ShowYesNoMessageBox(CautionMessages.LogoutMessage) == MessageBoxResult.Yes)
                     {
@@ -190,7 +190,7 @@ namespace Client.UI.Browse
                 }
                 else
                 {
-                    diaspatcher.Invoke(() =>
+                    dispatcher.Invoke(() =>
                     {
                         var logonWindow = new LogonWindow(false);
                         logonWindow.Show();
@@ -345,27 +345,27 @@ namespace Client.UI.Browse
         {
             // The share list is fetched on a client task; the completion handler runs off the UI
             // thread and has to go through the Dispatcher before it touches the model.
-            var task = SessionManager.getInstance().getSession(this.SessionID).CreateClientTask<ExplorerTimeMachineServiceClient>((task1, client) =>
+            var task = SessionManager.getInstance().getSession(this.SessionID).CreateClientTask<ExplorerTimeMachineServiceClient>((ctask, client) =>
             {
-                task1.Container = client.GetAllSharePoints(this.SessionID);
+                ctask.Container = client.GetAllSharePoints(this.SessionID);
             });
-            task.OnCancel += (task2, client) =>
+            task.OnCancel += (ctask, client) =>
             {
                 // 処理をキャンセルした際は何もしない
             };
-            task.OnError += (task4, client, exceptions) =>
+            task.OnError += (ctask, client, exceptions) =>
             {
                 // Only the first of the collected exceptions is converted and shown to the user.
                 ClientException ex = ClientException.Convert(exceptions[0]);
                 logger.Error("共有ポイントの一覧取得に失敗しました", ex);
                 ex.ShowMessage();
             };
-            task.OnComplete += (task3, client) =>
+            task.OnComplete += (ctask, client) =>
             {
                 this.Dispatcher.Invoke(() =>
                 {
                     var model = (BrowseWindowModel)this.DataContext;
-                    var spArray = (SharePoint[])task3.Container;
+                    var spArray = (SharePoint[])ctask.Container;
                     ((SharePointListPanelModel)model.SharePointList.DataContext).setServerList(spArray);
                     model.CurrentContent = model.SharePointList;
                     // FooterContentUpdate runs after CurrentContent is set, so an empty share list

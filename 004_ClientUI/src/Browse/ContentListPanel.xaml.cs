@@ -56,7 +56,7 @@ namespace Client.UI.Browse
 				// A one-row request made before the background task starts, so a failure is
 				// reported and the method returns while the current list and stored path stay
 				// unchanged.
-				var result = client.GetArchiveContents(SessionID, sharePoint.Id, sharePoint.getVVAULTdrivePath(dirPath), date, model.Sort, model.Order, 0, 1);
+				client.GetArchiveContents(SessionID, sharePoint.Id, sharePoint.getVVAULTdrivePath(dirPath), date, model.Sort, model.Order, 0, 1);
 			}
 			catch (Exception e)
 			{
@@ -123,15 +123,15 @@ namespace Client.UI.Browse
 				} while (ret.Count() > 0);
 			});
 
-			SetListTask.OnError += (task, client, exceltionList) =>
+			SetListTask.OnError += (task, client, exceptionList) =>
 			{
 				// Cancellation and an aborted channel follow from a newer load or a closed session
 				// and are not shown as errors.
-				if (exceltionList[0] is OperationCanceledException) { return; }
-				if (exceltionList[0] is CommunicationObjectAbortedException) { return; }
+				if (exceptionList[0] is OperationCanceledException) { return; }
+				if (exceptionList[0] is CommunicationObjectAbortedException) { return; }
 
 				this.Dispatcher.Invoke(() => { FooterUpdateEvent?.Invoke(this, new FooterUpdateEventArgs(0, 0)); });
-				var ex = ClientException.Convert(exceltionList[0]);
+				var ex = ClientException.Convert(exceptionList[0]);
 				logger.Error("コンテンツの一覧取得に失敗しました", ex);
 				ex.ShowMessage();
 			};
@@ -200,7 +200,7 @@ namespace Client.UI.Browse
 			var ac = (ArchiveContent)((FrameworkElement)sender).DataContext;
 			// Download starts only if the user did not refuse to overwrite an existing item of the
 			// same name.
-			if(checkDawnloadPath(ac, WindowUtility.getParentComponent<WindowBase>(this))) {
+			if(checkDownloadPath(ac, WindowUtility.getParentComponent<WindowBase>(this))) {
 				var dialog = new Client.UI.Job.ContentListProgressWindow(SessionID, new download.AliveJob(SharePoint, ac, DirPath, SearchDate));
 				WindowUtility.ShowSubWindow(WindowUtility.getParentComponent<WindowBase>(this), dialog);
 			}
@@ -211,7 +211,7 @@ namespace Client.UI.Browse
 		/// Returns true unless the user answers No to an overwrite prompt. When IsAddDir is set no
 		/// check is made and the result is always true.
 		/// </summary>
-		public static bool checkDawnloadPath(ArchiveContent ac, Window owner)
+		public static bool checkDownloadPath(ArchiveContent ac, Window owner)
 		{
 			bool hasContinued = true;
 

@@ -48,14 +48,14 @@ namespace Client.UI.Browse
 
 			if (Check_DownloadSetting(model))
 			{
-				var setting = SettingManager.getInstance();
+				var manager = SettingManager.getInstance();
 				//設定保存
-				UserSetting us = setting.getSetting<UserSetting>();
+				UserSetting us = manager.getSetting<UserSetting>();
 				// The dialog edits a copy of the stored setting; OK makes that copy the stored one.
 				us.download = model;
 				// The dialog stays open until a valid folder is saved; Cancel closes without
 				// touching the stored setting.
-				setting.saveSettingFile(us);
+				manager.saveSettingFile(us);
 
 				Close();
 			}

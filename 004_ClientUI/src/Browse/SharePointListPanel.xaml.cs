@@ -34,17 +34,17 @@ namespace Client.UI.Browse
 		private void InitSPList()
 		{
 			var model = (SharePointListPanelModel)DataContext;
-			var getSPL = new List<SharePoint>();
+			var sampleList = new List<SharePoint>();
 			// Fills the list with sample data of 3 servers with 3 points each, giving "SHPoint
 			// 1-1" to "SHPoint 3-3".
 			foreach (int i in Enumerable.Range(1, 3))
 			{
 				foreach (int j in Enumerable.Range(1, 3))
 				{
-					getSPL.Add(new SharePoint { ServerName = "SampleServer"+i, ServerDisplayName = "SampleServer" + i, Name = string.Format("SHPoint {0}-{1}", i.ToString(), j.ToString()) });
+					sampleList.Add(new SharePoint { ServerName = "SampleServer"+i, ServerDisplayName = "SampleServer" + i, Name = string.Format("SHPoint {0}-{1}", i.ToString(), j.ToString()) });
 				}
 			}
-            model.ServerList = CreateServerInfolist(getSPL);
+            model.ServerList = CreateServerInfolist(sampleList);
         }
 
         public ObservableCollection<ShareServerInfo> CreateServerInfolist(List<SharePoint> spl)
@@ -54,12 +54,12 @@ namespace Client.UI.Browse
             {
                 // Servers are grouped by display name in first-seen order; two servers with the
                 // same display name merge into one group.
-                foreach (var ServerNN in spl.Select(i => i.ServerDisplayName).Distinct())
+                foreach (var displayName in spl.Select(i => i.ServerDisplayName).Distinct())
                 {
                     result.Add(new ShareServerInfo
                     {
-                        Name = ServerNN,
-                        SharePoints = spl.Where(j => j.ServerDisplayName == ServerNN).ToList()
+                        Name = displayName,
+                        SharePoints = spl.Where(j => j.ServerDisplayName == displayName).ToList()
                     });
                 }
             }
@@ -76,7 +76,7 @@ namespace Client.UI.Browse
 		{
 			
 			//親情報を取得するためのもの。FrameworkElementに型変換しない場合、親の情報を取得出来ない。
-			SharePoint apn = (SharePoint)(sender as FrameworkElement).DataContext;
+			SharePoint sharePoint = (SharePoint)(sender as FrameworkElement).DataContext;
 
 			// A share point click with no listener throws rather than being ignored.
 			if (SelectSharePointEvent == null)
@@ -84,7 +84,7 @@ namespace Client.UI.Browse
 				throw new InvalidOperationException("SelectSharePointEventが指定されていません");
 			}
 			// A null path and DateTime.MinValue tell the listener to show the share point root.
-			SelectSharePointEvent.Invoke(this, new SharePointSelectEventArgs(apn, DateTime.MinValue, null));
+			SelectSharePointEvent.Invoke(this, new SharePointSelectEventArgs(sharePoint, DateTime.MinValue, null));
 		}
 	}
 

@@ -98,13 +98,11 @@ namespace Client.UI.Control
 
             this.Dispatcher.Invoke(new System.Action(() =>
             {
-                TimeSelectPanel child = null;
-
                 // Today's midnight is read on every call, not once for the whole list.
                 DateTime date = DateTime.Now;
                 date = date.Date;
 
-                child = new TimeSelectPanel(date.AddDays(-count));
+                TimeSelectPanel child = new TimeSelectPanel(date.AddDays(-count));
                 child.DateSelectEvent += new TimeSelectPanel.DateSelectEventHandler(
                             this.CallContentListUpdate);
 

@@ -66,18 +66,18 @@ namespace Client.UI.Converter
                 {
                     // The Color struct itself is returned, not a brush, so the binding target must
                     // accept a Color.
-                    return (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFe3e3e3");
+                    return System.Windows.Media.ColorConverter.ConvertFromString("#FFe3e3e3");
                 }
                 else
                 {
                     DateTime selectedDay = ((DateTime)values[1]).Date;
                     if (calenderDay == selectedDay)
                     {
-                        return (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFd0e9dd");
+                        return System.Windows.Media.ColorConverter.ConvertFromString("#FFd0e9dd");
                     }
                     else
                     {
-                        return (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFffffff");
+                        return System.Windows.Media.ColorConverter.ConvertFromString("#FFffffff");
                     }
                 }
             }
@@ -136,11 +136,11 @@ namespace Client.UI.Converter
                 // first.
                 if (DateTime.Today.CompareTo((DateTime)value) < 0)
                 {
-                    return (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFe3e3e3");
+                    return System.Windows.Media.ColorConverter.ConvertFromString("#FFe3e3e3");
                 }
                 else
                 {
-                    return (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFffffff");
+                    return System.Windows.Media.ColorConverter.ConvertFromString("#FFffffff");
                 }
             }
             else
@@ -177,11 +177,11 @@ namespace Client.UI.Converter
             {
                 if (DateTime.Today.CompareTo((DateTime)value) < 0)
                 {
-                    return (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFe3e3e3");
+                    return System.Windows.Media.ColorConverter.ConvertFromString("#FFe3e3e3");
                 }
                 else
                 {
-                    return (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFCCE5FF");
+                    return System.Windows.Media.ColorConverter.ConvertFromString("#FFCCE5FF");
                 }
             }
             else

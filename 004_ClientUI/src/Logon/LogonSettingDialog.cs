@@ -36,7 +36,7 @@ namespace Client.UI.Logon
 		{
 			try
 			{
-				LogonSettingDialogModel dataContext = (LogonSettingDialogModel)base.DataContext;
+				LogonSettingDialogModel dataContext = (LogonSettingDialogModel)DataContext;
 				if (this.UserPassword.Visibility == Visibility.Visible)
 				{
 					dataContext.ProxyPass_view = this.UserPassword.Password;
@@ -53,7 +53,7 @@ namespace Client.UI.Logon
 
 		private void LoadLogonSetting()
 		{
-			LogonSettingDialogModel dataContext = (LogonSettingDialogModel)base.DataContext;
+			LogonSettingDialogModel dataContext = (LogonSettingDialogModel)DataContext;
 			UserSetting setting = SettingManager.getInstance().getSetting<UserSetting>();
 			dataContext.setCommonSetting(setting.LoginConnection);
 			if (!string.IsNullOrEmpty(dataContext.ProxyUser))
@@ -68,24 +68,23 @@ namespace Client.UI.Logon
 		{
 			try
 			{
-				LogonSettingDialogModel logonSettingDialogModel = (LogonSettingDialogModel)base.DataContext;
-				string text = "";
+				LogonSettingDialogModel logonSettingDialogModel = (LogonSettingDialogModel)DataContext;
+				string password = "";
 				if (this.UserPassword.Visibility == Visibility.Visible)
 				{
-					text = this.UserPassword.Password;
+					password = this.UserPassword.Password;
 				}
 				else
 				{
-					text = logonSettingDialogModel.ProxyPass_view;
+					password = logonSettingDialogModel.ProxyPass_view;
 				}
-				string empty = string.Empty;
-				empty = this.checkLogonSettings(logonSettingDialogModel, text);
-				if (string.IsNullOrEmpty(empty))
+				string message = this.checkLogonSettings(logonSettingDialogModel, password);
+				if (string.IsNullOrEmpty(message))
 				{
 					if (logonSettingDialogModel.IsUseProxyUser && !string.IsNullOrEmpty(logonSettingDialogModel.ProxyUser))
 					{
 						logonSettingDialogModel.CryptedProxyPass = "";
-						logonSettingDialogModel.ProxyPass = text;
+						logonSettingDialogModel.ProxyPass = password;
 					}
 					else
 					{
@@ -110,7 +109,7 @@ namespace Client.UI.Logon
 				}
 				else
 				{
-					WindowUtility.ShowCautionMessageBox("注意", empty);
+					WindowUtility.ShowCautionMessageBox("注意", message);
 				}
 			}
 			catch (Exception ex)
@@ -121,20 +120,19 @@ namespace Client.UI.Logon
 
 		private string checkLogonSettings(LogonSettingDialogModel model, string userPass)
 		{
-			string text = "";
+			string message = "";
 			if (string.IsNullOrEmpty(model.AccessPoint_IP))
 			{
-				text += "接続先が設定されていません。 \n";
+				message += "接続先が設定されていません。 \n";
 			}
 			else
 			{
-				int num = 1;
-				string[] source = model.AccessPoint_IP.Split(':');
-				if (Enumerable.Count(source) != 2 || !int.TryParse(source[num], out var _) || model.AccessPoint_IP.IndexOf(" ") != -1 || model.AccessPoint_IP.IndexOf("　") != -1)
+				string[] parts = model.AccessPoint_IP.Split(':');
+				if (parts.Length != 2 || !int.TryParse(parts[1], out var _) || model.AccessPoint_IP.IndexOf(" ") != -1 || model.AccessPoint_IP.IndexOf("　") != -1)
 				{
-					text += "接続先に入力されたフォーマットが不正です。\n";
-					text += "以下のフォーマットで入力してください。\n";
-					text += "サーバー名（またはIPアドレス）:ポート番号\n\n";
+					message += "接続先に入力されたフォーマットが不正です。\n";
+					message += "以下のフォーマットで入力してください。\n";
+					message += "サーバー名（またはIPアドレス）:ポート番号\n\n";
 				}
 				else
 				{
@@ -144,8 +142,8 @@ namespace Client.UI.Logon
 					}
 					catch (UriFormatException ex)
 					{
-						text += "接続先に入力されたフォーマットが不正です。\n";
-						text = text + ex.Message + "\n";
+						message += "接続先に入力されたフォーマットが不正です。\n";
+						message = message + ex.Message + "\n";
 					}
 				}
 			}
@@ -153,32 +151,31 @@ namespace Client.UI.Logon
 			{
 				if (string.IsNullOrEmpty(model.ProxyAddress))
 				{
-					text += "プロキシサーバーの接続先が設定されていません。 \n";
+					message += "プロキシサーバーの接続先が設定されていません。 \n";
 				}
 				else
 				{
-					int num2 = 1;
-					string[] source2 = model.ProxyAddress.Split(':');
-					if (Enumerable.Count(source2) != 2 || !int.TryParse(source2[num2], out var _) || model.ProxyAddress.IndexOf(" ") != -1 || model.ProxyAddress.IndexOf("　") != -1)
+					string[] parts = model.ProxyAddress.Split(':');
+					if (parts.Length != 2 || !int.TryParse(parts[1], out var _) || model.ProxyAddress.IndexOf(" ") != -1 || model.ProxyAddress.IndexOf("　") != -1)
 					{
-						text += "プロキシサーバーの接続先に入力されたフォーマットが不正です。\n";
-						text += "以下のフォーマットで入力してください。\n";
-						text += "サーバー名（またはIPアドレス）:ポート番号\n\n";
+						message += "プロキシサーバーの接続先に入力されたフォーマットが不正です。\n";
+						message += "以下のフォーマットで入力してください。\n";
+						message += "サーバー名（またはIPアドレス）:ポート番号\n\n";
 					}
 				}
 				if (model.IsUseProxyUser && (!string.IsNullOrEmpty(model.ProxyUser) || !string.IsNullOrEmpty(userPass)))
 				{
 					if (string.IsNullOrEmpty(model.ProxyUser))
 					{
-						text += "ユーザー名を入力してください。 \n";
+						message += "ユーザー名を入力してください。 \n";
 					}
 					if (string.IsNullOrEmpty(userPass))
 					{
-						text += "パスワードを入力してください。 \n";
+						message += "パスワードを入力してください。 \n";
 					}
 				}
 			}
-			return text;
+			return message;
 		}
 
 		private void CancelLogonSetting(object sender, RoutedEventArgs e)
@@ -212,7 +209,7 @@ namespace Client.UI.Logon
 		{
 			try
 			{
-				LogonSettingDialogModel dataContext = (LogonSettingDialogModel)base.DataContext;
+				LogonSettingDialogModel dataContext = (LogonSettingDialogModel)DataContext;
 				dataContext.ProxyUser = "";
 				dataContext.ProxyPass_view = "";
 				this.UserPassword.Password = "";
@@ -245,12 +242,12 @@ namespace Client.UI.Logon
 		private void ShowMenu(object sender, ExecutedRoutedEventArgs e)
 		{
 			WindowChrome windowChrome = WindowChrome.GetWindowChrome(this);
-			SystemCommands.ShowSystemMenu(this, new Point(base.Left, base.Top + windowChrome.CaptionHeight));
+			SystemCommands.ShowSystemMenu(this, new Point(Left, Top + windowChrome.CaptionHeight));
 		}
 
 		private void RadioButtonChanged(object sender, RoutedEventArgs e)
 		{
-			LogonSettingDialogModel logonSettingDialogModel = (LogonSettingDialogModel)base.DataContext;
+			LogonSettingDialogModel logonSettingDialogModel = (LogonSettingDialogModel)DataContext;
 			if (NotIEsetting != null)
 			{
 				NotIEsetting.IsChecked = !logonSettingDialogModel.IsUseIEsetting;

@@ -44,12 +44,12 @@ namespace Client.UI.Logon
 		public LogonWindow(bool isAutoLogon)
 		{
 			InitializeComponent();
-			base.Loaded += GetLoaded;
-			base.Title = AssemblyInfoUtility.GetVvaultExplorerVersionInfo();
+			Loaded += GetLoaded;
+			Title = AssemblyInfoUtility.GetVvaultExplorerVersionInfo();
 			setVersion();
 			if (isAutoLogon)
 			{
-				base.ContentRendered += delegate
+				ContentRendered += delegate
 				{
 					UserSetting setting = SettingManager.getInstance().getSetting<UserSetting>();
 					if (setting.Login.CanLogon && setting.LoginConnection.CanLogon && string.IsNullOrEmpty(checkLogonSettings(setting.LoginConnection)))
@@ -67,62 +67,61 @@ namespace Client.UI.Logon
 
 		public void setVersion()
 		{
-			((LogonWindowModel)base.DataContext).VersionInfo = AssemblyInfoUtility.GetVersionInfo();
+			((LogonWindowModel)DataContext).VersionInfo = AssemblyInfoUtility.GetVersionInfo();
 		}
 
 		private void LogonButton_Click(object sender, RoutedEventArgs e)
 		{
-			LogonWindowModel logonWindowModel = (LogonWindowModel)base.DataContext;
+			LogonWindowModel logonWindowModel = (LogonWindowModel)DataContext;
 			UserSetting setting = SettingManager.getInstance().getSetting<UserSetting>();
 			LogonSettingDialogModel loginConnection = setting.LoginConnection;
-			string text = checkLogonSettings(loginConnection);
+			string message = checkLogonSettings(loginConnection);
 			if (string.IsNullOrEmpty(logonWindowModel.AccessUser))
 			{
-				text += Messages.AccountIdNotInput;
+				message += Messages.AccountIdNotInput;
 			}
 			if (string.IsNullOrEmpty(UserPassword.Password))
 			{
-				text += Messages.PasswordInput;
+				message += Messages.PasswordInput;
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(message))
 			{
 				logonWindowModel.AccessPass = UserPassword.Password;
 				Logon(loginConnection, logonWindowModel);
 			}
 			else
 			{
-				WindowUtility.ShowCautionMessageBox("注意", text);
+				WindowUtility.ShowCautionMessageBox("注意", message);
 			}
 		}
 
 		private string checkLogonSettings(LogonSettingDialogModel model)
 		{
-			string text = "";
+			string message = "";
 			if (string.IsNullOrEmpty(model.AccessPoint))
 			{
-				text += "接続先が設定されていません。 \n";
+				message += "接続先が設定されていません。 \n";
 			}
 			else
 			{
-				int num = 1;
-				string[] source = model.AccessPoint_IP.Split(':');
-				if (Enumerable.Count(source) != 2 || !int.TryParse(source[num], out var _) || model.AccessPoint_IP.IndexOf(" ") != -1 || model.AccessPoint_IP.IndexOf("　") != -1)
+				string[] parts = model.AccessPoint_IP.Split(':');
+				if (parts.Length != 2 || !int.TryParse(parts[1], out var _) || model.AccessPoint_IP.IndexOf(" ") != -1 || model.AccessPoint_IP.IndexOf("　") != -1)
 				{
-					text += "接続先に入力されたフォーマットが不正です。\n";
-					text += "以下のフォーマットで入力してください。\n\n";
-					text += "サーバー名（またはIPアドレス）:ポート番号\n\n";
+					message += "接続先に入力されたフォーマットが不正です。\n";
+					message += "以下のフォーマットで入力してください。\n\n";
+					message += "サーバー名（またはIPアドレス）:ポート番号\n\n";
 				}
 				else
 				{
 					model.AccessPoint_IP = model.AccessPoint_IP;
 				}
 			}
-			return text;
+			return message;
 		}
 
 		private void Logon(LogonSettingDialogModel LoginConnection, LogonWindowModel lwm)
 		{
-			string container = (string.IsNullOrEmpty(LoginConnection.Domain) ? lwm.AccessUser : string.Format("{0}@{1}", lwm.AccessUser, LoginConnection.Domain));
+			string userName = (string.IsNullOrEmpty(LoginConnection.Domain) ? lwm.AccessUser : string.Format("{0}@{1}", lwm.AccessUser, LoginConnection.Domain));
 			ClientException.Init();
 			Action<CancellableTask<ExplorerLoginServiceClient>, ExplorerLoginServiceClient> onCompleteDelegate = delegate(CancellableTask<ExplorerLoginServiceClient> _sender, ExplorerLoginServiceClient param)
 			{
@@ -143,8 +142,7 @@ namespace Client.UI.Logon
 					}
 					try
 					{
-						string browseData = (string)(object)_sender.Container;
-						BrowseWindow b_win = new BrowseWindow(browseData);
+						BrowseWindow b_win = new BrowseWindow((string)_sender.Container);
 						ClientException.ExecAfterShowMessage += delegate(string code)
 						{
 							if ((b_win.IsActive && code.StartsWith(ErrorCode.ERROR_CODE_CONNECTION)) || code.Equals(ErrorCode.USR_AuthenticationFailure.Code))
@@ -155,21 +153,21 @@ namespace Client.UI.Logon
 						};
 						b_win.Show();
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
-						new ClientException(ErrorCode.APP_UNKNOWN, ex2).ShowMessage();
-						logger.Warn("メインウィンドウの表示時にエラーが発生しました", ex2);
+						new ClientException(ErrorCode.APP_UNKNOWN, ex).ShowMessage();
+						logger.Warn("メインウィンドウの表示時にエラーが発生しました", ex);
 					}
 					Close();
 				});
 			};
-			CancellableTask<ExplorerLoginServiceClient> cancellableTask = SessionManager.getInstance().CreateOpenTask(LoginConnection, container, lwm.AccessPass);
+			CancellableTask<ExplorerLoginServiceClient> cancellableTask = SessionManager.getInstance().CreateOpenTask(LoginConnection, userName, lwm.AccessPass);
 			cancellableTask.OnComplete += onCompleteDelegate;
-			cancellableTask.OnError += delegate(CancellableTask<ExplorerLoginServiceClient> _sender, ExplorerLoginServiceClient param, IList<Exception> ex)
+			cancellableTask.OnError += delegate(CancellableTask<ExplorerLoginServiceClient> _sender, ExplorerLoginServiceClient param, IList<Exception> exceptions)
 			{
-				ClientException ex2 = ClientException.Convert(ex[0]);
-				logger.Error("ログイン失敗", ex2);
-				ex2.ShowMessage();
+				ClientException ex = ClientException.Convert(exceptions[0]);
+				logger.Error("ログイン失敗", ex);
+				ex.ShowMessage();
 				Dispatcher.Invoke(delegate
 				{
 					UserPassword.Focus();
@@ -203,28 +201,28 @@ namespace Client.UI.Logon
 			UserSetting setting = SettingManager.getInstance().getSetting<UserSetting>();
 			if (setting.WindowLeft >= 0.0 && setting.WindowTop >= 0.0)
 			{
-				base.Left = setting.WindowLeft;
-				base.Top = setting.WindowTop;
-				base.Width = setting.WindowWidth;
-				base.Height = setting.WindowHeight;
+				Left = setting.WindowLeft;
+				Top = setting.WindowTop;
+				Width = setting.WindowWidth;
+				Height = setting.WindowHeight;
 			}
 			if (setting.WindowState != WindowState.Minimized)
 			{
-				base.WindowState = setting.WindowState;
+				WindowState = setting.WindowState;
 			}
 			else
 			{
-				base.WindowState = WindowState.Normal;
+				WindowState = WindowState.Normal;
 			}
 		}
 
 		private void GetWindowSize(UserSetting us)
 		{
-			us.WindowLeft = base.Left;
-			us.WindowTop = base.Top;
-			us.WindowWidth = base.Width;
-			us.WindowHeight = base.Height;
-			us.WindowState = base.WindowState;
+			us.WindowLeft = Left;
+			us.WindowTop = Top;
+			us.WindowWidth = Width;
+			us.WindowHeight = Height;
+			us.WindowState = WindowState;
 		}
 
 		private void SaveWindowSize()
@@ -258,7 +256,7 @@ namespace Client.UI.Logon
 		private void ShowMenu(object sender, ExecutedRoutedEventArgs e)
 		{
 			WindowChrome windowChrome = WindowChrome.GetWindowChrome(this);
-			SystemCommands.ShowSystemMenu(this, new Point(base.Left, base.Top + windowChrome.CaptionHeight));
+			SystemCommands.ShowSystemMenu(this, new Point(Left, Top + windowChrome.CaptionHeight));
 		}
 
 		private void CallHelpWindow(object sender, RoutedEventArgs e)
